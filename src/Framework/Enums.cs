@@ -107,6 +107,8 @@ namespace Intel.Deployment.Framework
 
     SecureDeployment_v1_0 = 0x4,
     SecureDeployment_v1_1 = 0x8,
+    SecureDeployment_v1_0_D = 0x10,
+    SecureDeployment_v1_0_E = 0x20,
 
     Current = TrackingVersion.SecureDeployment_v1_1
   }
