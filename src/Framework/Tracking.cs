@@ -322,7 +322,7 @@ namespace Intel.Deployment.Framework
                                                         // at the first separator drops the hive name and
                                                         // keeps the leading backslash, so the tracking key
                                                         // holds a hive-relative path.
-                                                        keyName = keyName.Substring(keyName.IndexOfAny(new char[] { System.IO.Path.DirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar }));
+                                                        keyName = keyName.Substring(keyName.IndexOfAny(new char[] { '\\', System.IO.Path.DirectorySeparatorChar }));
 
                                                         foreach (String valueName in driverValueNames)
                                                         {
