@@ -10,12 +10,10 @@ using Xunit;
 namespace Intel.Deployment.Tests
 {
   /// <summary>
-  /// Writes one record set in each layout under fresh names, and deletes every key it created.
+  /// Writes one record set in each layout under fresh names, and deletes them afterwards.
   /// </summary>
-  public class TrackingRecords : IDisposable
+  public class TrackingRecords : RegistryScratch
   {
-    readonly List<string> created = new List<string>();
-
     public readonly Guid IifProduct = Guid.NewGuid(), IifComponent = Guid.NewGuid();
     public readonly Guid V10Product = Guid.NewGuid(), V11Product = Guid.NewGuid();
     public readonly Guid NoProductCode = Guid.NewGuid(), BadPackageCode = Guid.NewGuid();
@@ -58,39 +56,6 @@ namespace Intel.Deployment.Tests
       return key;
     }
 
-    void Write(string path, params object[] namesAndValues)
-    {
-      // The shortest missing part of the path is deleted again at the end.
-      var parts = path.Split('\\');
-      for (int count = 1; count <= parts.Length; count++)
-      {
-        var prefix = string.Join(@"\", parts.Take(count));
-        using (var existing = Registry.LocalMachine.OpenSubKey(prefix))
-        {
-          if (existing == null)
-          {
-            created.Add(prefix);
-            break;
-          }
-        }
-      }
-
-      using (var key = Registry.LocalMachine.CreateSubKey(path))
-      {
-        for (int i = 0; i < namesAndValues.Length; i += 2)
-        {
-          key.SetValue((string)namesAndValues[i], namesAndValues[i + 1]);
-        }
-      }
-    }
-
-    public void Dispose()
-    {
-      foreach (var path in created)
-      {
-        Registry.LocalMachine.DeleteSubKeyTree(path, false);
-      }
-    }
   }
 
   public class TrackingTests : IClassFixture<TrackingRecords>
