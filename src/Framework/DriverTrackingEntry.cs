@@ -96,6 +96,14 @@ namespace Intel.Deployment.Framework
                         return false;
                     }
                 }
+
+                foreach (var productCode2 in object2.ProductCodes)
+                {
+                    if (!object1.ProductCodes.Any(productCode1 => productCode1 == productCode2))
+                    {
+                        return false;
+                    }
+                }
             }
 
             // Behaviors are compared ordinally, with case. Paths are compared through

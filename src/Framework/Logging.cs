@@ -146,11 +146,19 @@ namespace Intel.Deployment.Framework
         }
 
         /// <summary>
-        /// Sends the message without timestamp or prefix and only to the leveled callback.
+        /// Sends the message without timestamp or prefix to whichever callback is set.
         /// </summary>
         public void WriteLine(LogLevel logLevel, string message)
         {
-            callbackLeveled(message, logLevel);
+            if (callback != null)
+            {
+                callback(message);
+            }
+
+            if (callbackLeveled != null)
+            {
+                callbackLeveled(message, logLevel);
+            }
         }
 
         public void WriteLine(string message)

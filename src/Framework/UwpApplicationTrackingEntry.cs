@@ -86,7 +86,7 @@ namespace Intel.Deployment.Framework
             if (object1.ProductCodes != null && object2.ProductCodes != null)
             {
                 // Order is ignored and duplicates are not paired. [A, A, B] equals [A, B, B],
-                // because the counts match and every code of the first appears in the second.
+                // because the counts match and every code of each appears in the other.
                 if (object1.ProductCodes.Count != object2.ProductCodes.Count)
                 {
                     return false;
@@ -95,6 +95,14 @@ namespace Intel.Deployment.Framework
                 foreach (var productCode1 in object1.ProductCodes)
                 {
                     if (!object2.ProductCodes.Any(productCode2 => productCode1 == productCode2))
+                    {
+                        return false;
+                    }
+                }
+
+                foreach (var productCode2 in object2.ProductCodes)
+                {
+                    if (!object1.ProductCodes.Any(productCode1 => productCode1 == productCode2))
                     {
                         return false;
                     }

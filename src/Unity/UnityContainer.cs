@@ -174,7 +174,7 @@ namespace Intel.Deployment.Unity
                 return (T) Activator.CreateInstance (typeMap[typeof(T)]);
             }
 
-            if ( typeof(T).IsGenericType )
+            if ( typeof(T).IsGenericType && typeMap.ContainsKey( typeof(T).GetGenericTypeDefinition() ) )
             {
                 LogDebug( string.Format("This is actually a generic type of '{0}'", typeof(T).GetGenericTypeDefinition()) );
                 // Closes the mapped definition with the requested arguments, e.g. IList<> mapped

@@ -34,8 +34,9 @@ namespace Intel.Deployment.Tests
       Log.WriteLine("kept {0}", new object[0]);
       Log.WriteException(exception, "Apply failed");
       new Logger((message, level) => { lines.Add(message); levels.Add(level); }, "[BA]", false).WriteLine(LogLevel.Verbose, "raw");
+      new Logger(message => lines.Add(message), "[BA]", false).WriteLine(LogLevel.Verbose, "plain");
 
-      Assert.Equal(new[] { "kept {0}", "Apply failed", exception.ToString(), "raw" }, lines);
+      Assert.Equal(new[] { "kept {0}", "Apply failed", exception.ToString(), "raw", "plain" }, lines);
       Assert.Equal(new[] { LogLevel.Standard, LogLevel.Error, LogLevel.Error, LogLevel.Verbose }, levels.ToArray());
     }
 

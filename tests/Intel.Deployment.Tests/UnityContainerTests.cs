@@ -61,6 +61,8 @@ namespace Intel.Deployment.Tests
 
       container.RegisterType(typeof(IGenericBox<>), typeof(GenericBox<>));
       Assert.IsType<GenericBox<int>>(container.Resolve<IGenericBox<int>>());
+      Assert.Null(container.Resolve<IList<Typed>>());
+      Assert.IsType<List<Typed>>(container.Resolve<List<Typed>>());
       Assert.IsType<Typed>(container.Resolve(typeof(Typed)));
     }
   }
