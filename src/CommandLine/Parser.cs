@@ -219,9 +219,9 @@ namespace Intel.Deployment.CommandLine
       for (int pos = 0; pos < args.Length;)
       {
         string arg = args[pos];
-        string value = StripToken(arg);
+        string name = StripToken(arg);
 
-        if (value == null)
+        if (name == null)
         {
           pos++;
           continue;
@@ -247,24 +247,24 @@ namespace Intel.Deployment.CommandLine
           // receive those words as text.
           if (sValue.ToLowerInvariant() == "false")
           {
-            this.AddArg(value, false);
+            this.AddArg(name, false);
           }
           else if (sValue.ToLowerInvariant() == "true")
           {
-            this.AddArg(value, true);
+            this.AddArg(name, true);
           }
           else
           {
-            this.AddArg(value, sValue);
+            this.AddArg(name, sValue);
           }
         }
         else if (values.Count > 1)
         {
-          this.AddArg(value, values);
+          this.AddArg(name, values);
         }
         else
         {
-          this.AddArg(value, true);
+          this.AddArg(name, true);
         }
 
         // Moves past the option and the values it consumed.
