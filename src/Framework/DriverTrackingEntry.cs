@@ -40,7 +40,7 @@ namespace Intel.Deployment.Framework
 
         public override bool Equals(object other)
         {
-            return other is DriverTrackingEntry && Equals((this), (other as DriverTrackingEntry));
+            return other is DriverTrackingEntry && Equals(this, other as DriverTrackingEntry);
         }
 
         public bool Equals(DriverTrackingEntry other)

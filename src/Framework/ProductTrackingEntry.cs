@@ -45,7 +45,7 @@ namespace Intel.Deployment.Framework
 
         public override bool Equals(object other)
         {
-            return other is ProductTrackingEntry && Equals((this), (other as ProductTrackingEntry));
+            return other is ProductTrackingEntry && Equals(this, other as ProductTrackingEntry);
         }
 
         public bool Equals(ProductTrackingEntry other)

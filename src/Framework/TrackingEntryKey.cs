@@ -75,7 +75,7 @@ namespace Intel.Deployment.Framework
 
         public override bool Equals(object other)
         {
-            return other is TrackingEntryKey && Equals((this), (other as TrackingEntryKey));
+            return other is TrackingEntryKey && Equals(this, other as TrackingEntryKey);
         }
 
         public bool Equals(TrackingEntryKey other)

@@ -41,7 +41,7 @@ namespace Intel.Deployment.Framework
 
         public override bool Equals(object other)
         {
-            return other is UwpApplicationTrackingEntry && Equals((this), (other as UwpApplicationTrackingEntry));
+            return other is UwpApplicationTrackingEntry && Equals(this, other as UwpApplicationTrackingEntry);
         }
 
         public bool Equals(UwpApplicationTrackingEntry other)

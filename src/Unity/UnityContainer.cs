@@ -87,7 +87,7 @@ namespace Intel.Deployment.Unity
         {
             LogDebug( string.Format("Register an object of type '{0}'", typeof(T)) );
             // Keyed by the static type T, not the runtime type of the object.
-            instanceMap[typeof(T)] = instance as object;
+            instanceMap[typeof(T)] = instance;
         }
 
         public void RegisterInstance<I>( object instance )
